@@ -89,6 +89,20 @@ namespace IaxClientManaged
 			return(0);
 		}
 
+		public int iaxInitialize()
+		{
+			// Returns 0 after starting the engine, 1 if it was already started or failed to start.
+			if (initneeded == 1)
+				return 1;
+			if (iaxc_initialize(1 /* AUDIO_INTERNAL_PA */, 4 /* lines */) < 0)
+				return 1;
+			iaxc_set_formats(2 /* IAXC_FORMAT_GSM */, 2 | 4 | 8 /* GSM, ULAW, ALAW */);
+			iaxc_set_min_outgoing_framesize(160);
+			iaxc_start_processing_thread();
+			initneeded = 1;
+			return 0;
+		}
+
 		public int iaxShutdown()
 		{
 			// Returns 0 after tearing down the engine, 1 if initneeded was not 1; only the
