@@ -150,17 +150,13 @@ namespace IaxClientManaged
 			IntPtr pName;
 			IntPtr pPhone;
 			pName = Marshal.StringToHGlobalAnsi(Name);
-			IntPtr dName = (IntPtr)pName;
 			pPhone = Marshal.StringToHGlobalAnsi(PhoneNumber);
-			IntPtr dPhone = (IntPtr)pPhone;
-			iaxc_set_callerid(dName, dPhone);
+			iaxc_set_callerid(pName, pPhone);
 
 			// Both ANSI buffers are released right after iaxc_set_callerid returns, so the
 			// pointers must not be kept past that call.
-			IntPtr p = new IntPtr(dName.ToInt64());
-			Marshal.FreeHGlobal(p);
-			IntPtr pp = new IntPtr(dPhone.ToInt64());
-			Marshal.FreeHGlobal(pp);
+			Marshal.FreeHGlobal(pName);
+			Marshal.FreeHGlobal(pPhone);
 		}
 
 		public void SelectLine(int Line)
