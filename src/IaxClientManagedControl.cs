@@ -203,7 +203,7 @@ namespace IaxClientManaged
 		/// <summary>
 		/// Clean up any resources being used.
 		/// </summary>
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		protected override void Dispose(bool disposing)
 		{
 			if(disposing && components != null)
 			{	
