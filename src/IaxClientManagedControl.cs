@@ -45,7 +45,7 @@ namespace IaxClientManaged
 		[DllImport("user32.dll")]
 		static extern int MessageBoxA(IntPtr hWnd , string addrLpText, string addrLpCaption, uint type);
 		[DllImport("iaxclient.dll")]
-		static extern int iaxc_initialize(int p0,int p1);
+		static extern int iaxc_initialize(int audioType,int lines);
 		[DllImport("iaxclient.dll")]
 		static extern void iaxc_call(string st1);
 		[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -57,17 +57,17 @@ namespace IaxClientManaged
 		[DllImport("iaxclient.dll")]
 		static extern int iaxc_stop_processing_thread();
 		[DllImport("iaxclient.dll")]
-		static extern void iaxc_millisleep(int p0);
+		static extern void iaxc_millisleep(int ms);
 		[DllImport("iaxclient.dll")]
 		static extern void iaxc_dump_all_calls();
 		[DllImport("iaxclient.dll")]
-		static extern int iaxc_select_call(int st1);
+		static extern int iaxc_select_call(int callNo);
 		[DllImport("iaxclient.dll")]
 		static extern int iaxc_selected_call();
 		[DllImport("iaxclient.dll")]
-		static extern void iaxc_set_callerid(IntPtr st1,IntPtr st2);
+		static extern void iaxc_set_callerid(IntPtr name,IntPtr number);
 		[DllImport("iaxclient.dll")]
-		static extern void iaxc_answer_call(int p0);
+		static extern void iaxc_answer_call(int callNo);
 		[DllImport("iaxclient.dll")]
 		static extern void iaxc_reject_call();
 		[DllImport("iaxclient.dll")]
